@@ -68,6 +68,19 @@ namespace ExpDetect2b
             Close();
         }
         /// <summary>
+        /// GO runs one session in the experiment form, modally. Under Mono, Application.Exit in
+        /// that form disposes this one but leaves its message loop running, so it is ended here.
+        /// </summary>
+        private void buttonGO_Click(object sender, EventArgs e)
+        {
+            using (FormPresentSt form = new FormPresentSt()) {
+                form.ShowDialog();
+            }
+            if (IsDisposed) {
+                Environment.Exit(0);
+            }
+        }
+        /// <summary>
         /// The finally still runs base.Dispose(true) after the return or if ReleaseComponents
         /// throws. The disposing=false path never touches components.
         /// </summary>
