@@ -23,7 +23,7 @@ namespace ExpDetect2b
 			buttonVShtrH.Hide();
 			Module1.ie = NewStair();
 			Module1.id = NewStair();
-			prx = NewTable(9, 20, 5);
+			prx = NewTable(Module1.ie->ng, Module1.ie->na, Module1.ie->nb);
 			Module1.hv = (int*)Marshal.AllocHGlobal(nTrials * sizeof(int));
 			for (int i = 0; i < nTrials; i++) {
 				Module1.hv[i] = i < nTrials / 2 ? 1 : 2;
