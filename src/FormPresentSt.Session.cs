@@ -152,6 +152,7 @@ namespace ExpDetect2b
 			Estimate(p, out mg, out ma, out mb);
 			bool first = p == Module1.ie;
 			PictureBox box = first ? pictureBox2 : pictureBox3;
+			box.Image?.Dispose();
 			box.Image = new Bitmap(box.Width, box.Height);
 			using (Graphics graphics = Graphics.FromImage(box.Image)) {
 				graphics.Clear(Color.White);

@@ -286,6 +286,7 @@ namespace ExpDetect2b
 			pictureBox2.Hide();
 			pictureBox3.Hide();
 			pictureBox1.BringToFront();
+			pictureBox1.Image?.Dispose();
 			pictureBox1.Image = new Bitmap(pictureBox1.Width, pictureBox1.Width);
 			Graphics graphics = Graphics.FromImage(pictureBox1.Image);
 			brush = new SolidBrush(Color.White);
@@ -377,6 +378,12 @@ namespace ExpDetect2b
 			pictureBox1.Image = pictureBox1.Image;
 			graphics.FillRectangle(brush, 0, 0, pictureBox1.Width, pictureBox1.Height);
 			Update();
+			graphics.Dispose();
+			brush.Dispose();
+			graphics2.Dispose();
+			graphics3.Dispose();
+			bitmap3.Dispose();
+			bitmap4.Dispose();
 			MyWait(500);
 			buttonVLngrH.BringToFront();
 			buttonVLngrH.Show();
