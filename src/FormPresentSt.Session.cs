@@ -12,7 +12,8 @@ namespace ExpDetect2b
 		private const int nTrials = 40;
 		/// <summary>
 		/// Sets up a session: the field fills the window behind the buttons, both staircases start
-		/// from a uniform prior, and hv holds the showings of all trials in random order.
+		/// from a uniform prior, and patchShowing holds the showings of all trials in random
+		/// order.
 		/// </summary>
 		private unsafe void FormPresentSt_Load(object sender, EventArgs e)
 		{
@@ -21,19 +22,19 @@ namespace ExpDetect2b
 			pictureBox1.SendToBack();
 			buttonVLngrH.Hide();
 			buttonVShtrH.Hide();
-			Module1.ie = NewStair();
-			Module1.id = NewStair();
-			prx = NewTable(Module1.ie->ng, Module1.ie->na, Module1.ie->nb);
-			Module1.hv = (int*)Marshal.AllocHGlobal(nTrials * sizeof(int));
+			Module1.firstStair = NewStair();
+			Module1.secondStair = NewStair();
+			prx = NewTable(Module1.firstStair->ng, Module1.firstStair->na, Module1.firstStair->nb);
+			Module1.patchShowing = (int*)Marshal.AllocHGlobal(nTrials * sizeof(int));
 			for (int i = 0; i < nTrials; i++) {
-				Module1.hv[i] = i < nTrials / 2 ? 1 : 2;
+				Module1.patchShowing[i] = i < nTrials / 2 ? 1 : 2;
 			}
-			Module1.hr = new Random();
-			Module1.hs = new Random(Module1.hr.Next());
+			Module1.noiseRandom = new Random();
+			Module1.orderRandom = new Random(Module1.noiseRandom.Next());
 			for (int i = nTrials - 1; i >= 1; i--) {
-				SerSwap(i, imate(i), Module1.hv);
+				SerSwap(i, imate(i), Module1.patchShowing);
 			}
-			Module1.hu = 0;
+			Module1.trial = 0;
 		}
 		/// <summary>
 		/// x_i = i + 1 blue levels (i = 0..19), g = 0.1..0.9, a = 1..20, b = 1..5, base level 100,
@@ -116,7 +117,7 @@ namespace ExpDetect2b
 		{
 			int n = 0;
 			for (int i = 1; i < p->nx; i++) {
-				if (Math.Abs(Module1.qu(p, i) - v) < Math.Abs(Module1.qu(p, n) - v)) {
+				if (Math.Abs(Module1.XValue(p, i) - v) < Math.Abs(Module1.XValue(p, n) - v)) {
 					n = i;
 				}
 			}
@@ -128,9 +129,9 @@ namespace ExpDetect2b
 		/// </summary>
 		private unsafe void CheckResponse()
 		{
-			StairCase* p = Module1.ht;
+			StairCase* p = Module1.trialStair;
 			ppost = p->post;
-			double x = Module1.qu(p, p->xt1);
+			double x = Module1.XValue(p, p->xt1);
 			double sum = 0.0;
 			for (int i = 0; i < p->ng; i++) {
 				for (int j = 0; j < p->na; j++) {
@@ -150,7 +151,7 @@ namespace ExpDetect2b
 			}
 			double[] mg, ma, mb;
 			Estimate(p, out mg, out ma, out mb);
-			bool first = p == Module1.ie;
+			bool first = p == Module1.firstStair;
 			PictureBox box = first ? pictureBox2 : pictureBox3;
 			box.Image?.Dispose();
 			box.Image = new Bitmap(box.Width, box.Height);
@@ -163,11 +164,11 @@ namespace ExpDetect2b
 			pictureBox2.Show();
 			pictureBox3.Show();
 			p->xt1 = NearestX(p, Mean_a);
-			Module1.hu++;
+			Module1.trial++;
 			buttonVLngrH.Hide();
 			buttonVShtrH.Hide();
 			pictureBox1.SendToBack();
-			if (Module1.hu < nTrials) {
+			if (Module1.trial < nTrials) {
 				buttonReady.Show();
 			}
 			else {
@@ -197,9 +198,9 @@ namespace ExpDetect2b
 			}
 			using (StreamWriter writer = new StreamWriter(saveFileDialog1.FileName)) {
 				double[] mg, ma, mb;
-				Estimate(Module1.ie, out mg, out ma, out mb);
+				Estimate(Module1.firstStair, out mg, out ma, out mb);
 				writer.WriteLine("1\t" + Mean_g + "\t" + Mean_a + "\t" + Mean_b);
-				Estimate(Module1.id, out mg, out ma, out mb);
+				Estimate(Module1.secondStair, out mg, out ma, out mb);
 				writer.WriteLine("2\t" + Mean_g + "\t" + Mean_a + "\t" + Mean_b);
 				for (int i = 0; i < comments.n_lines; i++) {
 					writer.WriteLine(comments.amsg[i]);

@@ -142,7 +142,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int imate(int i)
 		{
-			int result = (int)((double)(i + 1) * Module1.tg(Module1.hs));
+			int result = (int)((double)(i + 1) * Module1.Uniform(Module1.orderRandom));
 			return result;
 		}
 		/// <summary>
@@ -161,7 +161,7 @@ namespace ExpDetect2b
 		/// </summary>
 		private unsafe int PosXg1(int i)
 		{
-			int result = (int)((double)pictureBox2.Width * (double)i / (double)(*(int*)((byte*)Module1.ie + 40) - 1));
+			int result = (int)((double)pictureBox2.Width * (double)i / (double)(*(int*)((byte*)Module1.firstStair + 40) - 1));
 			return result;
 		}
 		/// <summary>
@@ -175,7 +175,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXa1(int i)
 		{
-			int result = (int)((double)pictureBox2.Width * (double)i / (double)(*(int*)((byte*)Module1.ie + 44) - 1));
+			int result = (int)((double)pictureBox2.Width * (double)i / (double)(*(int*)((byte*)Module1.firstStair + 44) - 1));
 			return result;
 		}
 		private int PosYa1(double v)
@@ -185,7 +185,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXb1(int i)
 		{
-			int result = (int)((double)pictureBox2.Width * (double)i / (double)(*(int*)((byte*)Module1.ie + 48) - 1));
+			int result = (int)((double)pictureBox2.Width * (double)i / (double)(*(int*)((byte*)Module1.firstStair + 48) - 1));
 			return result;
 		}
 		private int PosYb1(double v)
@@ -195,7 +195,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXg2(int i)
 		{
-			int result = (int)((double)pictureBox3.Width * (double)i / (double)(*(int*)((byte*)Module1.id + 40) - 1));
+			int result = (int)((double)pictureBox3.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 40) - 1));
 			return result;
 		}
 		private int PosYg2(double v)
@@ -205,7 +205,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXa2(int i)
 		{
-			int result = (int)((double)pictureBox3.Width * (double)i / (double)(*(int*)((byte*)Module1.id + 44) - 1));
+			int result = (int)((double)pictureBox3.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 44) - 1));
 			return result;
 		}
 		private int PosYa2(double v)
@@ -215,7 +215,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXb2(int i)
 		{
-			int result = (int)((double)pictureBox3.Width * (double)i / (double)(*(int*)((byte*)Module1.id + 48) - 1));
+			int result = (int)((double)pictureBox3.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 48) - 1));
 			return result;
 		}
 		private int PosYb2(double v)
@@ -225,7 +225,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXg4(int i)
 		{
-			int result = (int)((double)pictureBox4.Width * (double)i / (double)(*(int*)((byte*)Module1.id + 40) - 1));
+			int result = (int)((double)pictureBox4.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 40) - 1));
 			return result;
 		}
 		/// <summary>
@@ -239,7 +239,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXa4(int i)
 		{
-			int result = (int)((double)pictureBox4.Width * (double)i / (double)(*(int*)((byte*)Module1.id + 44) - 1));
+			int result = (int)((double)pictureBox4.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 44) - 1));
 			return result;
 		}
 		private int PosYa4(double v)
@@ -249,7 +249,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXb4(int i)
 		{
-			int result = (int)((double)pictureBox4.Width * (double)i / (double)(*(int*)((byte*)Module1.id + 48) - 1));
+			int result = (int)((double)pictureBox4.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 48) - 1));
 			return result;
 		}
 		private int PosYb4(double v)
@@ -274,13 +274,13 @@ namespace ExpDetect2b
 		private unsafe void buttonReady_Click(object sender, EventArgs e)
 		{
 			Brush brush = null;
-			// Everything below reads and writes through ht, so it must be set before any offset is
-			// touched.
-			if (Module1.hv[Module1.hu] == 1) {
-				Module1.ht = Module1.ie;
+			// Everything below reads and writes through trialStair, so it must be set before any
+			// offset is touched.
+			if (Module1.patchShowing[Module1.trial] == 1) {
+				Module1.trialStair = Module1.firstStair;
 			}
 			else {
-				Module1.ht = Module1.id;
+				Module1.trialStair = Module1.secondStair;
 			}
 			buttonReady.Hide();
 			pictureBox2.Hide();
@@ -311,7 +311,7 @@ namespace ExpDetect2b
 					j++) {
 					// Color.FromArgb throws unless each component is in 0..255, so the base value
 					// plus the scaled term must stay in that range.
-					int num3 = (int)(*(double*)((byte*)Module1.ht + 88) + Module1.ta(Module1.hr) * 50.0);
+					int num3 = (int)(*(double*)((byte*)Module1.trialStair + 88) + Module1.Noise(Module1.noiseRandom) * 50.0);
 					Color color = Color.FromArgb(0, 0, num3);
 					bitmap3.SetPixel(i, j, color);
 				}
@@ -321,13 +321,13 @@ namespace ExpDetect2b
 			while (Module1.GetTickCount() < (uint)(tickCount + 1000)) {
 			}
 			int num4;
-			// Exactly one of the two patches gets the qu term: this one when hv[hu] is 1, the
-			// second otherwise.
-			if (Module1.hv[Module1.hu] == 1) {
-				num4 = (int)(*(double*)((byte*)Module1.ht + 88) + Module1.qu(Module1.ht, *(int*)((byte*)Module1.ht + 28)));
+			// Exactly one of the two patches gets the XValue term: this one when
+			// patchShowing[trial] is 1, the second otherwise.
+			if (Module1.patchShowing[Module1.trial] == 1) {
+				num4 = (int)(*(double*)((byte*)Module1.trialStair + 88) + Module1.XValue(Module1.trialStair, *(int*)((byte*)Module1.trialStair + 28)));
 			}
 			else {
-				num4 = (int)(*(double*)((byte*)Module1.ht + 88));
+				num4 = (int)(*(double*)((byte*)Module1.trialStair + 88));
 			}
 			for (int k = 0;
 				k < 100;
@@ -335,7 +335,7 @@ namespace ExpDetect2b
 				for (int l = 0;
 					l < 100;
 					l++) {
-					int num5 = (int)((double)num4 + Module1.ta(Module1.hr) * 50.0);
+					int num5 = (int)((double)num4 + Module1.Noise(Module1.noiseRandom) * 50.0);
 					Color color2 = Color.FromArgb(0, 0, num5);
 					bitmap4.SetPixel(k, l, color2);
 				}
@@ -352,11 +352,11 @@ namespace ExpDetect2b
 			Update();
 			MyWait(1000);
 			int num6;
-			if (Module1.hv[Module1.hu] == 1) {
-				num6 = (int)(*(double*)((byte*)Module1.ht + 88));
+			if (Module1.patchShowing[Module1.trial] == 1) {
+				num6 = (int)(*(double*)((byte*)Module1.trialStair + 88));
 			}
 			else {
-				num6 = (int)(*(double*)((byte*)Module1.ht + 88) + Module1.qu(Module1.ht, *(int*)((byte*)Module1.ht + 28)));
+				num6 = (int)(*(double*)((byte*)Module1.trialStair + 88) + Module1.XValue(Module1.trialStair, *(int*)((byte*)Module1.trialStair + 28)));
 			}
 			for (int m = 0;
 				m < 100;
@@ -364,7 +364,7 @@ namespace ExpDetect2b
 				for (int n = 0;
 					n < 100;
 					n++) {
-					int num7 = (int)((double)num6 + Module1.ta(Module1.hr) * 50.0);
+					int num7 = (int)((double)num6 + Module1.Noise(Module1.noiseRandom) * 50.0);
 					Color color3 = Color.FromArgb(0, 0, num7);
 					bitmap4.SetPixel(m, n, color3);
 				}
@@ -372,7 +372,7 @@ namespace ExpDetect2b
 			pictureBox1.Image = pictureBox1.Image;
 			graphics.DrawImageUnscaled(bitmap3, (int)(num - 250.0), (int)(num2 - 250.0));
 			graphics.DrawImageUnscaled(bitmap4, (int)(num - 50.0), (int)(num2 - 50.0));
-			Text = "x_value(xt1) = " + Module1.qu(Module1.ht, *(int*)((byte*)Module1.ht + 28)).ToString();
+			Text = "x_value(xt1) = " + Module1.XValue(Module1.trialStair, *(int*)((byte*)Module1.trialStair + 28)).ToString();
 			Update();
 			MyWait(1000);
 			pictureBox1.Image = pictureBox1.Image;
@@ -392,23 +392,23 @@ namespace ExpDetect2b
 		}
 		private unsafe void buttonVLngrH_Click(object sender, EventArgs e)
 		{
-			// Stores 1 at offset 32 when this choice matches hv[hu], otherwise 0, before
-			// CheckResponse runs.
-			if (Module1.hv[Module1.hu] == 1) {
-				*(int*)((byte*)Module1.ht + 32) = 1;
+			// Stores 1 at offset 32 when this choice matches patchShowing[trial], otherwise 0,
+			// before CheckResponse runs.
+			if (Module1.patchShowing[Module1.trial] == 1) {
+				*(int*)((byte*)Module1.trialStair + 32) = 1;
 			}
 			else {
-				*(int*)((byte*)Module1.ht + 32) = 0;
+				*(int*)((byte*)Module1.trialStair + 32) = 0;
 			}
 			CheckResponse();
 		}
 		private unsafe void buttonVShtrH_Click(object sender, EventArgs e)
 		{
-			if (Module1.hv[Module1.hu] == 2) {
-				*(int*)((byte*)Module1.ht + 32) = 1;
+			if (Module1.patchShowing[Module1.trial] == 2) {
+				*(int*)((byte*)Module1.trialStair + 32) = 1;
 			}
 			else {
-				*(int*)((byte*)Module1.ht + 32) = 0;
+				*(int*)((byte*)Module1.trialStair + 32) = 0;
 			}
 			CheckResponse();
 		}

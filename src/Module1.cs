@@ -25,31 +25,31 @@ namespace cmmn
 	public static unsafe class Module1
 	{
 		/// <summary>
-		/// Staircases of the trials with the patch in the 1st showing and in the 2nd; ht is the one
-		/// of the current trial.
+		/// Staircases of the trials with the patch in the 1st showing and in the 2nd; trialStair is
+		/// the one of the current trial.
 		/// </summary>
-		public static StairCase* ie;
-		public static StairCase* id;
-		public static StairCase* ht;
+		public static StairCase* firstStair;
+		public static StairCase* secondStair;
+		public static StairCase* trialStair;
 		/// <summary>
-		/// The showing (1 or 2) that holds the patch, one entry per trial; hu is the current trial.
+		/// The showing (1 or 2) that holds the patch, one entry per trial; trial is the current one.
 		/// </summary>
-		public static int* hv;
-		public static int hu;
-		public static Random hr;
-		public static Random hs;
-		public static double ta(Random r)
+		public static int* patchShowing;
+		public static int trial;
+		public static Random noiseRandom;
+		public static Random orderRandom;
+		public static double Noise(Random r)
 		{
 			return 2.0 * r.NextDouble() - 1.0;
 		}
-		public static double tg(Random r)
+		public static double Uniform(Random r)
 		{
 			return r.NextDouble();
 		}
 		/// <summary>
 		/// The patch increment of x level i of p, in blue levels.
 		/// </summary>
-		public static double qu(StairCase* p, int i)
+		public static double XValue(StairCase* p, int i)
 		{
 			return p->dx * (double)(i + 1);
 		}

@@ -66,12 +66,12 @@ namespace ExpDetect2b.Tests
 		{
 			using (FormPresentSt form = new FormPresentSt()) {
 				form.Show();
-				int[] hv = Enumerable.Range(0, 40).Select(i => Module1.hv[i]).ToArray();
-				Assert.Equal(20, hv.Count(v => v == 1));
-				Assert.Equal(20, hv.Count(v => v == 2));
-				Assert.Equal(10.0, Module1.qu(Module1.ie, Module1.ie->xt1));
-				Assert.Equal(10.0, Module1.qu(Module1.id, Module1.id->xt1));
-				Assert.Equal(0, Module1.hu);
+				int[] showings = Enumerable.Range(0, 40).Select(i => Module1.patchShowing[i]).ToArray();
+				Assert.Equal(20, showings.Count(v => v == 1));
+				Assert.Equal(20, showings.Count(v => v == 2));
+				Assert.Equal(10.0, Module1.XValue(Module1.firstStair, Module1.firstStair->xt1));
+				Assert.Equal(10.0, Module1.XValue(Module1.secondStair, Module1.secondStair->xt1));
+				Assert.Equal(0, Module1.trial);
 				Assert.False(Field<Button>(form, "buttonVLngrH").Visible);
 			}
 		}
@@ -79,8 +79,8 @@ namespace ExpDetect2b.Tests
 		public unsafe void ReadyShowsOneTrialThenTheAnswerButtons()
 		{
 			using (FormPresentSt form = StartTrial()) {
-				Assert.True(Module1.ht == (Module1.hv[0] == 1 ? Module1.ie : Module1.id));
-				Assert.Equal("x_value(xt1) = " + Module1.qu(Module1.ht, Module1.ht->xt1), form.Text);
+				Assert.True(Module1.trialStair == (Module1.patchShowing[0] == 1 ? Module1.firstStair : Module1.secondStair));
+				Assert.Equal("x_value(xt1) = " + Module1.XValue(Module1.trialStair, Module1.trialStair->xt1), form.Text);
 				Assert.True(Field<Button>(form, "buttonVLngrH").Visible);
 				Assert.True(Field<Button>(form, "buttonVShtrH").Visible);
 			}
@@ -95,14 +95,14 @@ namespace ExpDetect2b.Tests
 		public unsafe void AnswerUpdatesOnlyTheTrialsStaircase(bool correct)
 		{
 			using (FormPresentSt form = StartTrial()) {
-				bool first = Module1.hv[0] == 1;
-				StairCase* other = first ? Module1.id : Module1.ie;
+				bool first = Module1.patchShowing[0] == 1;
+				StairCase* other = first ? Module1.secondStair : Module1.firstStair;
 				Click(form, first == correct ? "buttonVLngrH" : "buttonVShtrH");
 				Assert.Equal(correct, Field<double>(form, "Mean_a") < 10.5);
 				Assert.Equal(1.0 / 900.0, other->post[0][0][0], 12);
 				Assert.Equal(9, other->xt1);
 				Assert.NotNull(Field<PictureBox>(form, first ? "pictureBox2" : "pictureBox3").Image);
-				Assert.Equal(1, Module1.hu);
+				Assert.Equal(1, Module1.trial);
 				Assert.True(Field<Button>(form, "buttonReady").Visible);
 				Assert.False(Field<Button>(form, "buttonVLngrH").Visible);
 			}
@@ -115,7 +115,7 @@ namespace ExpDetect2b.Tests
 			string path = Path.Combine(folder, "results.txt");
 			using (FormPresentSt form = new FormPresentSt()) {
 				form.Show();
-				Module1.hu = 39;
+				Module1.trial = 39;
 				Click(form, "buttonReady");
 				Field<SaveFileDialog>(form, "saveFileDialog1").FileName = path;
 				WhenOpen("WriteComments", comments => {
@@ -123,7 +123,7 @@ namespace ExpDetect2b.Tests
 					WhenOpen("DialogForm", dialog => ((Button)dialog.AcceptButton).PerformClick());
 					Click(comments, "buttonClose");
 				});
-				int trial = Module1.hv[39] - 1;
+				int trial = Module1.patchShowing[39] - 1;
 				Click(form, trial == 0 ? "buttonVLngrH" : "buttonVShtrH");
 				string[] lines = File.ReadAllLines(path);
 				Assert.Equal(new[] { "1", "2" }, lines.Take(2).Select(l => l.Split('\t')[0]));
