@@ -124,7 +124,7 @@ namespace ExpDetect2b
 			return n;
 		}
 		/// <summary>
-		/// Bayesian update of the trial's staircase with the answer stored at +32, its plot, its
+		/// Bayesian update of the trial's staircase with the answer stored in res, its plot, its
 		/// next x, then the next trial or, after the last, the comments and the results file.
 		/// </summary>
 		private unsafe void CheckResponse()

@@ -156,12 +156,12 @@ namespace ExpDetect2b
 			StSer[b] = num;
 		}
 		/// <summary>
-		/// Maps index i onto 0..Width, dividing by the count read at the offset minus one, so the
-		/// last index lands on the right edge. For example, Width 100 and count 11 put i=5 at 50.
+		/// Maps index i onto 0..Width, dividing by the count of the staircase's grid minus one, so
+		/// the last index lands on the right edge. For example, Width 100 and count 11 put i=5 at 50.
 		/// </summary>
 		private unsafe int PosXg1(int i)
 		{
-			int result = (int)((double)pictureBox2.Width * (double)i / (double)(*(int*)((byte*)Module1.firstStair + 40) - 1));
+			int result = (int)((double)pictureBox2.Width * (double)i / (double)(Module1.firstStair->ng - 1));
 			return result;
 		}
 		/// <summary>
@@ -175,7 +175,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXa1(int i)
 		{
-			int result = (int)((double)pictureBox2.Width * (double)i / (double)(*(int*)((byte*)Module1.firstStair + 44) - 1));
+			int result = (int)((double)pictureBox2.Width * (double)i / (double)(Module1.firstStair->na - 1));
 			return result;
 		}
 		private int PosYa1(double v)
@@ -185,7 +185,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXb1(int i)
 		{
-			int result = (int)((double)pictureBox2.Width * (double)i / (double)(*(int*)((byte*)Module1.firstStair + 48) - 1));
+			int result = (int)((double)pictureBox2.Width * (double)i / (double)(Module1.firstStair->nb - 1));
 			return result;
 		}
 		private int PosYb1(double v)
@@ -195,7 +195,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXg2(int i)
 		{
-			int result = (int)((double)pictureBox3.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 40) - 1));
+			int result = (int)((double)pictureBox3.Width * (double)i / (double)(Module1.secondStair->ng - 1));
 			return result;
 		}
 		private int PosYg2(double v)
@@ -205,7 +205,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXa2(int i)
 		{
-			int result = (int)((double)pictureBox3.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 44) - 1));
+			int result = (int)((double)pictureBox3.Width * (double)i / (double)(Module1.secondStair->na - 1));
 			return result;
 		}
 		private int PosYa2(double v)
@@ -215,7 +215,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXb2(int i)
 		{
-			int result = (int)((double)pictureBox3.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 48) - 1));
+			int result = (int)((double)pictureBox3.Width * (double)i / (double)(Module1.secondStair->nb - 1));
 			return result;
 		}
 		private int PosYb2(double v)
@@ -225,7 +225,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXg4(int i)
 		{
-			int result = (int)((double)pictureBox4.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 40) - 1));
+			int result = (int)((double)pictureBox4.Width * (double)i / (double)(Module1.secondStair->ng - 1));
 			return result;
 		}
 		/// <summary>
@@ -239,7 +239,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXa4(int i)
 		{
-			int result = (int)((double)pictureBox4.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 44) - 1));
+			int result = (int)((double)pictureBox4.Width * (double)i / (double)(Module1.secondStair->na - 1));
 			return result;
 		}
 		private int PosYa4(double v)
@@ -249,7 +249,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXb4(int i)
 		{
-			int result = (int)((double)pictureBox4.Width * (double)i / (double)(*(int*)((byte*)Module1.secondStair + 48) - 1));
+			int result = (int)((double)pictureBox4.Width * (double)i / (double)(Module1.secondStair->nb - 1));
 			return result;
 		}
 		private int PosYb4(double v)
@@ -274,8 +274,7 @@ namespace ExpDetect2b
 		private unsafe void buttonReady_Click(object sender, EventArgs e)
 		{
 			Brush brush = null;
-			// Everything below reads and writes through trialStair, so it must be set before any
-			// offset is touched.
+			// Everything below reads and writes through trialStair, so it must be set first.
 			if (Module1.patchShowing[Module1.trial] == 1) {
 				Module1.trialStair = Module1.firstStair;
 			}
@@ -311,7 +310,7 @@ namespace ExpDetect2b
 					j++) {
 					// Color.FromArgb throws unless each component is in 0..255, so the base value
 					// plus the scaled term must stay in that range.
-					int num3 = (int)(*(double*)((byte*)Module1.trialStair + 88) + Module1.Noise(Module1.noiseRandom) * 50.0);
+					int num3 = (int)(Module1.trialStair->bas + Module1.Noise(Module1.noiseRandom) * 50.0);
 					Color color = Color.FromArgb(0, 0, num3);
 					bitmap3.SetPixel(i, j, color);
 				}
@@ -324,10 +323,10 @@ namespace ExpDetect2b
 			// Exactly one of the two patches gets the XValue term: this one when
 			// patchShowing[trial] is 1, the second otherwise.
 			if (Module1.patchShowing[Module1.trial] == 1) {
-				num4 = (int)(*(double*)((byte*)Module1.trialStair + 88) + Module1.XValue(Module1.trialStair, *(int*)((byte*)Module1.trialStair + 28)));
+				num4 = (int)(Module1.trialStair->bas + Module1.XValue(Module1.trialStair, Module1.trialStair->xt1));
 			}
 			else {
-				num4 = (int)(*(double*)((byte*)Module1.trialStair + 88));
+				num4 = (int)Module1.trialStair->bas;
 			}
 			for (int k = 0;
 				k < 100;
@@ -353,10 +352,10 @@ namespace ExpDetect2b
 			MyWait(1000);
 			int num6;
 			if (Module1.patchShowing[Module1.trial] == 1) {
-				num6 = (int)(*(double*)((byte*)Module1.trialStair + 88));
+				num6 = (int)Module1.trialStair->bas;
 			}
 			else {
-				num6 = (int)(*(double*)((byte*)Module1.trialStair + 88) + Module1.XValue(Module1.trialStair, *(int*)((byte*)Module1.trialStair + 28)));
+				num6 = (int)(Module1.trialStair->bas + Module1.XValue(Module1.trialStair, Module1.trialStair->xt1));
 			}
 			for (int m = 0;
 				m < 100;
@@ -372,7 +371,7 @@ namespace ExpDetect2b
 			pictureBox1.Image = pictureBox1.Image;
 			graphics.DrawImageUnscaled(bitmap3, (int)(num - 250.0), (int)(num2 - 250.0));
 			graphics.DrawImageUnscaled(bitmap4, (int)(num - 50.0), (int)(num2 - 50.0));
-			Text = "x_value(xt1) = " + Module1.XValue(Module1.trialStair, *(int*)((byte*)Module1.trialStair + 28)).ToString();
+			Text = "x_value(xt1) = " + Module1.XValue(Module1.trialStair, Module1.trialStair->xt1).ToString();
 			Update();
 			MyWait(1000);
 			pictureBox1.Image = pictureBox1.Image;
@@ -392,23 +391,23 @@ namespace ExpDetect2b
 		}
 		private unsafe void buttonVLngrH_Click(object sender, EventArgs e)
 		{
-			// Stores 1 at offset 32 when this choice matches patchShowing[trial], otherwise 0,
-			// before CheckResponse runs.
+			// Stores 1 in res when this choice matches patchShowing[trial], otherwise 0, before
+			// CheckResponse runs.
 			if (Module1.patchShowing[Module1.trial] == 1) {
-				*(int*)((byte*)Module1.trialStair + 32) = 1;
+				Module1.trialStair->res = 1;
 			}
 			else {
-				*(int*)((byte*)Module1.trialStair + 32) = 0;
+				Module1.trialStair->res = 0;
 			}
 			CheckResponse();
 		}
 		private unsafe void buttonVShtrH_Click(object sender, EventArgs e)
 		{
 			if (Module1.patchShowing[Module1.trial] == 2) {
-				*(int*)((byte*)Module1.trialStair + 32) = 1;
+				Module1.trialStair->res = 1;
 			}
 			else {
-				*(int*)((byte*)Module1.trialStair + 32) = 0;
+				Module1.trialStair->res = 0;
 			}
 			CheckResponse();
 		}

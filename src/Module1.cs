@@ -3,8 +3,7 @@ namespace cmmn
 	using System;
 	using System.Runtime.InteropServices;
 	/// <summary>
-	/// One staircase in unmanaged memory. FormPresentSt reads xt1, res, ng, na, nb and bas through
-	/// raw byte offsets, so those offsets are fixed.
+	/// One staircase in unmanaged memory.
 	/// </summary>
 	[StructLayout(LayoutKind.Explicit)]
 	public unsafe struct StairCase
