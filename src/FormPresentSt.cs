@@ -264,12 +264,12 @@ namespace ExpDetect2b
 		public void MyWait(int i)
 		{
 			int tickCount = (int)Module1.GetTickCount();
-			int tickCount2;
+			int now;
 			do {
-				tickCount2 = (int)Module1.GetTickCount();
+				now = (int)Module1.GetTickCount();
 				Application.DoEvents();
 			}
-			while (tickCount2 < tickCount + i);
+			while (now < tickCount + i);
 		}
 		private unsafe void buttonReady_Click(object sender, EventArgs e)
 		{
@@ -294,13 +294,13 @@ namespace ExpDetect2b
 			Update();
 			// The 500×500 field is built once and reused in both showings. Only the centred
 			// 100×100 patch is rebuilt.
-			Bitmap bitmap3 = new Bitmap(500, 500);
-			Graphics graphics2 = Graphics.FromImage(bitmap3);
-			Bitmap bitmap4 = new Bitmap(100, 100);
-			Graphics graphics3 = Graphics.FromImage(bitmap4);
+			Bitmap fieldBitmap = new Bitmap(500, 500);
+			Graphics fieldGraphics = Graphics.FromImage(fieldBitmap);
+			Bitmap patchBitmap = new Bitmap(100, 100);
+			Graphics patchGraphics = Graphics.FromImage(patchBitmap);
 			int tickCount = (int)Module1.GetTickCount();
-			double num = (double)pictureBox1.Width / 2.0;
-			double num2 = (double)pictureBox1.Height / 2.0;
+			double centerX = pictureBox1.Width / 2.0;
+			double centerY = pictureBox1.Height / 2.0;
 			pictureBox1.Image = pictureBox1.Image;
 			for (int i = 0;
 				i < 500;
@@ -310,23 +310,22 @@ namespace ExpDetect2b
 					j++) {
 					// Color.FromArgb throws unless each component is in 0..255, so the base value
 					// plus the scaled term must stay in that range.
-					int num3 = (int)(Module1.trialStair->bas + Module1.Noise(Module1.noiseRandom) * 50.0);
-					Color color = Color.FromArgb(0, 0, num3);
-					bitmap3.SetPixel(i, j, color);
+					int level = (int)(Module1.trialStair->bas + Module1.Noise(Module1.noiseRandom) * 50.0);
+					fieldBitmap.SetPixel(i, j, Color.FromArgb(0, 0, level));
 				}
 			}
 			// Holds the first showing until a full second after tickCount, however long the loops
 			// took. It pumps no messages.
 			while (Module1.GetTickCount() < (uint)(tickCount + 1000)) {
 			}
-			int num4;
+			int firstPatchLevel;
 			// Exactly one of the two patches gets the XValue term: this one when
 			// patchShowing[trial] is 1, the second otherwise.
 			if (Module1.patchShowing[Module1.trial] == 1) {
-				num4 = (int)(Module1.trialStair->bas + Module1.XValue(Module1.trialStair, Module1.trialStair->xt1));
+				firstPatchLevel = (int)(Module1.trialStair->bas + Module1.XValue(Module1.trialStair, Module1.trialStair->xt1));
 			}
 			else {
-				num4 = (int)Module1.trialStair->bas;
+				firstPatchLevel = (int)Module1.trialStair->bas;
 			}
 			for (int k = 0;
 				k < 100;
@@ -334,14 +333,13 @@ namespace ExpDetect2b
 				for (int l = 0;
 					l < 100;
 					l++) {
-					int num5 = (int)((double)num4 + Module1.Noise(Module1.noiseRandom) * 50.0);
-					Color color2 = Color.FromArgb(0, 0, num5);
-					bitmap4.SetPixel(k, l, color2);
+					int level = (int)(firstPatchLevel + Module1.Noise(Module1.noiseRandom) * 50.0);
+					patchBitmap.SetPixel(k, l, Color.FromArgb(0, 0, level));
 				}
 			}
 			pictureBox1.Image = pictureBox1.Image;
-			graphics.DrawImageUnscaled(bitmap3, (int)(num - 250.0), (int)(num2 - 250.0));
-			graphics.DrawImageUnscaled(bitmap4, (int)(num - 50.0), (int)(num2 - 50.0));
+			graphics.DrawImageUnscaled(fieldBitmap, (int)(centerX - 250.0), (int)(centerY - 250.0));
+			graphics.DrawImageUnscaled(patchBitmap, (int)(centerX - 50.0), (int)(centerY - 50.0));
 			Update();
 			// Timing: 1 s first showing, 1 s blank, 1 s second showing, then 0.5 s blank before
 			// the answer buttons appear.
@@ -350,12 +348,12 @@ namespace ExpDetect2b
 			graphics.FillRectangle(brush, 0, 0, pictureBox1.Width, pictureBox1.Height);
 			Update();
 			MyWait(1000);
-			int num6;
+			int secondPatchLevel;
 			if (Module1.patchShowing[Module1.trial] == 1) {
-				num6 = (int)Module1.trialStair->bas;
+				secondPatchLevel = (int)Module1.trialStair->bas;
 			}
 			else {
-				num6 = (int)(Module1.trialStair->bas + Module1.XValue(Module1.trialStair, Module1.trialStair->xt1));
+				secondPatchLevel = (int)(Module1.trialStair->bas + Module1.XValue(Module1.trialStair, Module1.trialStair->xt1));
 			}
 			for (int m = 0;
 				m < 100;
@@ -363,14 +361,13 @@ namespace ExpDetect2b
 				for (int n = 0;
 					n < 100;
 					n++) {
-					int num7 = (int)((double)num6 + Module1.Noise(Module1.noiseRandom) * 50.0);
-					Color color3 = Color.FromArgb(0, 0, num7);
-					bitmap4.SetPixel(m, n, color3);
+					int level = (int)(secondPatchLevel + Module1.Noise(Module1.noiseRandom) * 50.0);
+					patchBitmap.SetPixel(m, n, Color.FromArgb(0, 0, level));
 				}
 			}
 			pictureBox1.Image = pictureBox1.Image;
-			graphics.DrawImageUnscaled(bitmap3, (int)(num - 250.0), (int)(num2 - 250.0));
-			graphics.DrawImageUnscaled(bitmap4, (int)(num - 50.0), (int)(num2 - 50.0));
+			graphics.DrawImageUnscaled(fieldBitmap, (int)(centerX - 250.0), (int)(centerY - 250.0));
+			graphics.DrawImageUnscaled(patchBitmap, (int)(centerX - 50.0), (int)(centerY - 50.0));
 			Text = "x_value(xt1) = " + Module1.XValue(Module1.trialStair, Module1.trialStair->xt1).ToString();
 			Update();
 			MyWait(1000);
@@ -379,10 +376,10 @@ namespace ExpDetect2b
 			Update();
 			graphics.Dispose();
 			brush.Dispose();
-			graphics2.Dispose();
-			graphics3.Dispose();
-			bitmap3.Dispose();
-			bitmap4.Dispose();
+			fieldGraphics.Dispose();
+			patchGraphics.Dispose();
+			fieldBitmap.Dispose();
+			patchBitmap.Dispose();
 			MyWait(500);
 			buttonVLngrH.BringToFront();
 			buttonVLngrH.Show();
