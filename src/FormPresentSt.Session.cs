@@ -54,19 +54,19 @@ namespace ExpDetect2b
 			p->av = (double*)Marshal.AllocHGlobal(p->na * sizeof(double));
 			p->bv = (double*)Marshal.AllocHGlobal(p->nb * sizeof(double));
 			for (int i = 0; i < p->ng; i++) {
-				p->gv[i] = 0.1 * (double)(i + 1);
+				p->gv[i] = 0.1 * (i + 1);
 			}
 			for (int j = 0; j < p->na; j++) {
-				p->av[j] = (double)(j + 1);
+				p->av[j] = j + 1;
 			}
 			for (int k = 0; k < p->nb; k++) {
-				p->bv[k] = (double)(k + 1);
+				p->bv[k] = k + 1;
 			}
 			p->post = NewTable(p->ng, p->na, p->nb);
 			for (int i = 0; i < p->ng; i++) {
 				for (int j = 0; j < p->na; j++) {
 					for (int k = 0; k < p->nb; k++) {
-						p->post[i][j][k] = 1.0 / (double)(p->ng * p->na * p->nb);
+						p->post[i][j][k] = 1.0 / (p->ng * p->na * p->nb);
 					}
 				}
 			}

@@ -142,7 +142,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int imate(int i)
 		{
-			int result = (int)((double)(i + 1) * Module1.Uniform(Module1.orderRandom));
+			int result = (int)((i + 1) * Module1.Uniform(Module1.orderRandom));
 			return result;
 		}
 		/// <summary>
@@ -161,7 +161,7 @@ namespace ExpDetect2b
 		/// </summary>
 		private unsafe int PosXg1(int i)
 		{
-			int result = (int)((double)pictureBox2.Width * (double)i / (double)(Module1.firstStair->ng - 1));
+			int result = (int)((double)pictureBox2.Width * i / (Module1.firstStair->ng - 1));
 			return result;
 		}
 		/// <summary>
@@ -175,7 +175,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXa1(int i)
 		{
-			int result = (int)((double)pictureBox2.Width * (double)i / (double)(Module1.firstStair->na - 1));
+			int result = (int)((double)pictureBox2.Width * i / (Module1.firstStair->na - 1));
 			return result;
 		}
 		private int PosYa1(double v)
@@ -185,7 +185,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXb1(int i)
 		{
-			int result = (int)((double)pictureBox2.Width * (double)i / (double)(Module1.firstStair->nb - 1));
+			int result = (int)((double)pictureBox2.Width * i / (Module1.firstStair->nb - 1));
 			return result;
 		}
 		private int PosYb1(double v)
@@ -195,7 +195,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXg2(int i)
 		{
-			int result = (int)((double)pictureBox3.Width * (double)i / (double)(Module1.secondStair->ng - 1));
+			int result = (int)((double)pictureBox3.Width * i / (Module1.secondStair->ng - 1));
 			return result;
 		}
 		private int PosYg2(double v)
@@ -205,7 +205,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXa2(int i)
 		{
-			int result = (int)((double)pictureBox3.Width * (double)i / (double)(Module1.secondStair->na - 1));
+			int result = (int)((double)pictureBox3.Width * i / (Module1.secondStair->na - 1));
 			return result;
 		}
 		private int PosYa2(double v)
@@ -215,7 +215,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXb2(int i)
 		{
-			int result = (int)((double)pictureBox3.Width * (double)i / (double)(Module1.secondStair->nb - 1));
+			int result = (int)((double)pictureBox3.Width * i / (Module1.secondStair->nb - 1));
 			return result;
 		}
 		private int PosYb2(double v)
@@ -225,7 +225,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXg4(int i)
 		{
-			int result = (int)((double)pictureBox4.Width * (double)i / (double)(Module1.secondStair->ng - 1));
+			int result = (int)((double)pictureBox4.Width * i / (Module1.secondStair->ng - 1));
 			return result;
 		}
 		/// <summary>
@@ -239,7 +239,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXa4(int i)
 		{
-			int result = (int)((double)pictureBox4.Width * (double)i / (double)(Module1.secondStair->na - 1));
+			int result = (int)((double)pictureBox4.Width * i / (Module1.secondStair->na - 1));
 			return result;
 		}
 		private int PosYa4(double v)
@@ -249,7 +249,7 @@ namespace ExpDetect2b
 		}
 		private unsafe int PosXb4(int i)
 		{
-			int result = (int)((double)pictureBox4.Width * (double)i / (double)(Module1.secondStair->nb - 1));
+			int result = (int)((double)pictureBox4.Width * i / (Module1.secondStair->nb - 1));
 			return result;
 		}
 		private int PosYb4(double v)

@@ -50,7 +50,7 @@ namespace cmmn
 		/// </summary>
 		public static double XValue(StairCase* p, int i)
 		{
-			return p->dx * (double)(i + 1);
+			return p->dx * (i + 1);
 		}
 		public static uint GetTickCount()
 		{
