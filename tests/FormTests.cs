@@ -123,13 +123,13 @@ namespace ExpDetect2b.Tests
 					WhenOpen("DialogForm", dialog => ((Button)dialog.AcceptButton).PerformClick());
 					Click(comments, "buttonClose");
 				});
-				int trial = Module1.patchShowing[39] - 1;
-				Click(form, trial == 0 ? "buttonVLngrH" : "buttonVShtrH");
+				int stair = Module1.patchShowing[39] - 1;
+				Click(form, stair == 0 ? "buttonVLngrH" : "buttonVShtrH");
 				string[] lines = File.ReadAllLines(path);
 				Assert.Equal(new[] { "1", "2" }, lines.Take(2).Select(l => l.Split('\t')[0]));
 				double[] meanA = lines.Take(2).Select(l => double.Parse(l.Split('\t')[2])).ToArray();
-				Assert.NotEqual(10.5, meanA[trial], 6);
-				Assert.Equal(10.5, meanA[1 - trial], 6);
+				Assert.NotEqual(10.5, meanA[stair], 6);
+				Assert.Equal(10.5, meanA[1 - stair], 6);
 				Assert.Equal(new[] { "Comments:", "too dark" }, lines.Skip(2));
 				Assert.False(Field<Button>(form, "buttonReady").Visible);
 			}
